@@ -111,7 +111,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
         private int activeTexture = 0;
         private D3D9Texture[] _textures;
 
-        public Texture Texture
+        public Sollano.Framework.UI.Texture Texture
         {
             get { return _textures[activeTexture]; }
         }
