@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using IceFX;
@@ -8,6 +9,7 @@ using Sollano.Framework.IO;
 using Sollano.Framework.UI;
 using Sollano.Framework.UI.Renderers.Direct3D9;
 using Xunit;
+using Texture = Sollano.Framework.UI.Texture;
 
 namespace Sollano.Framework.Tests
 {
@@ -60,6 +62,107 @@ namespace Sollano.Framework.Tests
             Assert.Equal(9.5f, bottomLeft.Position.X);
             Assert.Equal(39.5f, bottomLeft.Position.Y);
             Assert.Equal(49.5f, Vertex(_device.DrawCalls[0], 6).Position.X);
+        }
+
+        [Fact]
+        public void QuadWithQueueingOffIsDrawnAtOnceSnappedToWholePixels()
+        {
+            var texture = (D3D9Texture)_renderer.CreateTexture("images\\dbgImage.bmp", "");
+            _renderer.IsQueueingEnabled = false;
+
+            _renderer.AddQuad(new Rect(10.7f, 20.2f, 30.9f, 40.5f), 0, texture, WholeTexture, Colours, QuadSplitMode.TopLeftToBottomRight);
+
+            DrawCall draw = Assert.Single(_device.DrawCalls);
+            Assert.Equal(2, draw.PrimitiveCount);
+            Assert.Same(texture.D3DTexture, draw.Texture);
+            Assert.Equal(9.5f, Vertex(draw, 0).Position.X);
+            Assert.Equal(19.5f, Vertex(draw, 0).Position.Y);
+            Assert.Equal(29.5f, Vertex(draw, 1).Position.X);
+            Assert.Equal(39.5f, Vertex(draw, 1).Position.Y);
+            _renderer.DoRender();
+            Assert.Single(_device.DrawCalls);
+        }
+
+        [Fact]
+        public void LineIsDrawnWithTheDebugTexture()
+        {
+            _renderer.DrawLine(10, 20, White, 100, 20, White, 0);
+            _renderer.DoRender();
+
+            DrawCall draw = Assert.Single(_device.DrawCalls);
+            Assert.Equal(2, draw.PrimitiveCount);
+            var texture = Assert.IsType<SlimDX.Direct3D9.Texture>(draw.Texture);
+            Assert.Equal(8, texture.GetLevelDescription(0).Width);
+            Assert.Equal(10f, Vertex(draw, 0).Position.X);
+            Assert.Equal(18f, Vertex(draw, 0).Position.Y);
+        }
+
+        [Fact]
+        public void ClearRenderListLeavesNothingToDraw()
+        {
+            Texture texture = _renderer.CreateTexture("images\\dbgImage.bmp", "");
+            _renderer.AddQuad(new Rect(0, 0, 10, 10), 0, texture, WholeTexture, Colours, QuadSplitMode.TopLeftToBottomRight);
+            _renderer.DrawLine(0, 0, White, 10, 10, White, 0);
+
+            _renderer.ClearRenderList();
+            _renderer.DoRender();
+
+            Assert.Empty(_device.DrawCalls);
+        }
+
+        [Fact]
+        public void MoreVerticesThanTheBufferHoldsAreDrawnInBatches()
+        {
+            Texture texture = _renderer.CreateTexture("images\\dbgImage.bmp", "");
+            for (int i = 0; i < 700; i++)
+            {
+                _renderer.AddQuad(new Rect(i, 0, i + 10, 10), 0, texture, WholeTexture, Colours, QuadSplitMode.TopLeftToBottomRight);
+            }
+
+            _renderer.DoRender();
+
+            // 4200 vertices: a full buffer is flushed at 4095 of them, halfway through quad 682.
+            Assert.Equal(new[] { 1365, 35 }, _device.DrawCalls.Select(draw => draw.PrimitiveCount));
+            Assert.Equal(681.5f, Vertex(_device.DrawCalls[1], 0).Position.X);
+        }
+
+        [Fact]
+        public void TexturesFromFileAndMemoryGetTheirSizeAndAreDestroyed()
+        {
+            var fromFile = (D3D9Texture)_renderer.CreateTexture("images\\dbgImage.bmp", "");
+            var fromMemory = (D3D9Texture)_renderer.CreateTexture();
+            fromMemory.LoadFromMemory(new MemoryStream(new byte[16 * 32 * 4]), 16, 32);
+            SlimDX.Direct3D9.Texture fileTexture = fromFile.D3DTexture, memoryTexture = fromMemory.D3DTexture;
+
+            Assert.Equal(new[] { 8, 8 }, new[] { fromFile.Width, fromFile.Height });
+            Assert.Equal(new[] { 16, 32 }, new[] { fromMemory.Width, fromMemory.Height });
+            Assert.Throws<FileNotFoundException>(() => _renderer.CreateTexture("images\\missing.bmp", ""));
+
+            _renderer.DestroyAllTextures();
+            Assert.True(fileTexture.Disposed);
+            Assert.True(memoryTexture.Disposed);
+        }
+
+        [Fact]
+        public void DeviceResetReloadsFileTexturesAndLinesBindALiveTexture()
+        {
+            var fromFile = (D3D9Texture)_renderer.CreateTexture("images\\dbgImage.bmp", "");
+            var fromMemory = (D3D9Texture)_renderer.CreateTexture();
+            fromMemory.LoadFromMemory(new MemoryStream(new byte[64]), 4, 4);
+            SlimDX.Direct3D9.Texture before = fromFile.D3DTexture, memoryTexture = fromMemory.D3DTexture;
+            GuiSystem.Instance.IsRedrawRequested = false;
+
+            _renderer.OnDeviceLost();
+            Assert.True(before.Disposed);
+            _renderer.OnDeviceReset();
+
+            Assert.NotSame(before, fromFile.D3DTexture);
+            Assert.False(fromFile.D3DTexture.Disposed);
+            Assert.Same(memoryTexture, fromMemory.D3DTexture);
+            Assert.True(GuiSystem.Instance.IsRedrawRequested);
+            _renderer.DrawLine(0, 10, White, 50, 10, White, 0);
+            _renderer.DoRender();
+            Assert.False(Assert.Single(_device.DrawCalls).Texture.Disposed);
         }
     }
 }

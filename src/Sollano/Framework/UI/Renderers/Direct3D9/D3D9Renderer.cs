@@ -127,6 +127,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
         private BaseTexture _currTexture;
         private VertexDeclaration _vertexDeclaration;
         private BaseTexture _whiteTexture;
+        private D3D9Texture _debugImage;
 
         /// <summary>
         /// maxQuads only sizes the index array and the initial list capacities; the vertex buffer
@@ -150,7 +151,8 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             _textures = new List<D3D9Texture>();
             // The debug image is loaded through the renderer so it joins _textures and is rebuilt
             // on device reset. Lines are drawn with this texture.
-            _whiteTexture = (CreateTexture("images\\dbgImage.bmp", "") as D3D9Texture).D3DTexture;
+            _debugImage = CreateTexture("images\\dbgImage.bmp", "") as D3D9Texture;
+            _whiteTexture = _debugImage.D3DTexture;
             ClearRenderList();
             CreateVertexBuffer();
         }
@@ -203,6 +205,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             {
                 texture.OnDeviceReset();
             }
+            _whiteTexture = _debugImage.D3DTexture;
             // Resources were rebuilt but the queued frame content is not kept, so the UI is asked
             // to queue everything again.
             GuiSystem.Instance.SignalRedraw();
