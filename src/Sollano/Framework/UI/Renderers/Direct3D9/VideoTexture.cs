@@ -761,7 +761,11 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             if (this.CurrentPosition >= this.Duration)
             {
                 this.Stop();
-                if (this._videoCompleted != null)
+                if (this.isLooping)
+                {
+                    this.Play();
+                }
+                else if (this._videoCompleted != null)
                 {
                     this._videoCompleted(this, new EventArgs());
                 }
@@ -822,7 +826,13 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                             try
                             {
                                 this.Stop();
-                                if (this._videoCompleted != null)
+                                // Play starts the next watcher, which takes the lock once this
+                                // drain ends.
+                                if (this.isLooping)
+                                {
+                                    this.Play();
+                                }
+                                else if (this._videoCompleted != null)
                                 {
                                     this._videoCompleted(this, new EventArgs());
                                 }
