@@ -295,7 +295,7 @@ namespace SlimDX.Direct3D9
     public enum Filter { Point = 2 }
 
     [Flags]
-    public enum LockFlags { Discard = 0x2000 }
+    public enum LockFlags { None = 0, Discard = 0x2000 }
 
     [Flags]
     public enum TextureCaps { Pow2 = 0x2, NonPow2Conditional = 0x100 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using IceFX;
+using SlimDX;
 using SlimDX.Direct3D9;
 using Sollano.Framework.Core.Maths;
 using Sollano.Framework.IO;
@@ -84,17 +85,27 @@ namespace Sollano.Framework.Tests
         }
 
         [Fact]
-        public void LineIsDrawnWithTheDebugTexture()
+        public void LinesAreBandsOfTwoClockwiseTrianglesDrawnWithTheDebugTexture()
         {
             _renderer.DrawLine(10, 20, White, 100, 20, White, 0);
+            _renderer.DrawLine(100, 50, White, 10, 50, White, 0);
+            _renderer.DrawLine(30, 60, White, 30, 150, White, 0);
             _renderer.DoRender();
 
             DrawCall draw = Assert.Single(_device.DrawCalls);
-            Assert.Equal(2, draw.PrimitiveCount);
+            Assert.Equal(6, draw.PrimitiveCount);
             var texture = Assert.IsType<SlimDX.Direct3D9.Texture>(draw.Texture);
             Assert.Equal(8, texture.GetLevelDescription(0).Width);
-            Assert.Equal(10f, Vertex(draw, 0).Position.X);
-            Assert.Equal(18f, Vertex(draw, 0).Position.Y);
+            // The band of a line drawn to the right lies above it: (10, 18) to (100, 20).
+            Assert.Equal(new[] { "10,18", "100,18", "10,20", "100,18", "100,20", "10,20" },
+                Enumerable.Range(0, 6).Select(i => Vertex(draw, i).Position.X + "," + Vertex(draw, i).Position.Y));
+            // Whichever way a line runs, each triangle is clockwise on screen and covers half of
+            // its 90 x 2 band.
+            for (int first = 0; first < 18; first += 3)
+            {
+                Vector4 a = Vertex(draw, first).Position, b = Vertex(draw, first + 1).Position, c = Vertex(draw, first + 2).Position;
+                Assert.Equal(180f, (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X));
+            }
         }
 
         [Fact]
@@ -141,6 +152,10 @@ namespace Sollano.Framework.Tests
             _renderer.DestroyAllTextures();
             Assert.True(fileTexture.Disposed);
             Assert.True(memoryTexture.Disposed);
+            // Lines are still drawn with a live texture.
+            _renderer.DrawLine(0, 10, White, 50, 10, White, 0);
+            _renderer.DoRender();
+            Assert.False(Assert.Single(_device.DrawCalls).Texture.Disposed);
         }
 
         [Fact]
@@ -150,6 +165,8 @@ namespace Sollano.Framework.Tests
             var fromMemory = (D3D9Texture)_renderer.CreateTexture();
             fromMemory.LoadFromMemory(new MemoryStream(new byte[64]), 4, 4);
             SlimDX.Direct3D9.Texture before = fromFile.D3DTexture, memoryTexture = fromMemory.D3DTexture;
+            var destroyed = (D3D9Texture)_renderer.CreateTexture("images\\dbgImage.bmp", "");
+            _renderer.DestroyTexture(destroyed);
             GuiSystem.Instance.IsRedrawRequested = false;
 
             _renderer.OnDeviceLost();
@@ -159,6 +176,7 @@ namespace Sollano.Framework.Tests
             Assert.NotSame(before, fromFile.D3DTexture);
             Assert.False(fromFile.D3DTexture.Disposed);
             Assert.Same(memoryTexture, fromMemory.D3DTexture);
+            Assert.Null(destroyed.D3DTexture);
             Assert.True(GuiSystem.Instance.IsRedrawRequested);
             _renderer.DrawLine(0, 10, White, 50, 10, White, 0);
             _renderer.DoRender();

@@ -269,19 +269,24 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
         }
 
         /// <summary>
-        /// Builds a thin band about 2 pixels wide from two triangles, drawn with the debug texture.
-        /// The width comes from the -2 offsets in x or y.
+        /// Builds a thin band 2 pixels wide from two triangles, drawn with the debug texture. The
+        /// band lies on the left of the line's direction on screen (above a line drawn to the
+        /// right), so both triangles wind clockwise whichever way the line runs.
         /// </summary>
         public override void DrawLine(float sx, float sy, Colour sColor, float ex, float ey, Colour eColor, float z)
         {
             var tris = new Triangle[_verticesPerTriangle * 2];
+            float length = (float)Math.Sqrt((ex - sx) * (ex - sx) + (ey - sy) * (ey - sy));
+            // A line of no length has no direction and draws nothing.
+            if (length == 0) return;
+            float nx = 2 * (ey - sy) / length, ny = 2 * (sx - ex) / length;
 
-            tris[0] = new Triangle() { Position = new Vector4(sx, sy - 2, z, 1.0f), TextureCoords = new Vector2(0.0f, 0.1f), Color = sColor.ToARGB(), Texture = _whiteTexture };
-            tris[1] = new Triangle() { Position = new Vector4(sx, sy, z, 1.0f), TextureCoords = new Vector2(0.0f, 0.0f), Color = eColor.ToARGB(), Texture = _whiteTexture };
-            tris[2] = new Triangle() { Position = new Vector4(ex - 2, ey, z, 1.0f), TextureCoords = new Vector2(0.9f, 1.0f), Color = eColor.ToARGB(), Texture = _whiteTexture };
-            tris[3] = new Triangle() { Position = new Vector4(sx, sy, z, 1.0f), TextureCoords = new Vector2(0.0f, 0.0f), Color = eColor.ToARGB(), Texture = _whiteTexture };
-            tris[4] = new Triangle() { Position = new Vector4(ex, ey - 2, z, 1.0f), TextureCoords = new Vector2(1.0f, 0.9f), Color = sColor.ToARGB(), Texture = _whiteTexture };
-            tris[5] = new Triangle() { Position = new Vector4(ex, ey, z, 1.0f), TextureCoords = new Vector2(1.0f, 1.0f), Color = sColor.ToARGB(), Texture = _whiteTexture };
+            tris[0] = new Triangle() { Position = new Vector4(sx + nx, sy + ny, z, 1.0f), TextureCoords = new Vector2(0.0f, 0.0f), Color = sColor.ToARGB(), Texture = _whiteTexture };
+            tris[1] = new Triangle() { Position = new Vector4(ex + nx, ey + ny, z, 1.0f), TextureCoords = new Vector2(1.0f, 0.0f), Color = eColor.ToARGB(), Texture = _whiteTexture };
+            tris[2] = new Triangle() { Position = new Vector4(sx, sy, z, 1.0f), TextureCoords = new Vector2(0.0f, 1.0f), Color = sColor.ToARGB(), Texture = _whiteTexture };
+            tris[3] = new Triangle() { Position = new Vector4(ex + nx, ey + ny, z, 1.0f), TextureCoords = new Vector2(1.0f, 0.0f), Color = eColor.ToARGB(), Texture = _whiteTexture };
+            tris[4] = new Triangle() { Position = new Vector4(ex, ey, z, 1.0f), TextureCoords = new Vector2(1.0f, 1.0f), Color = eColor.ToARGB(), Texture = _whiteTexture };
+            tris[5] = new Triangle() { Position = new Vector4(sx, sy, z, 1.0f), TextureCoords = new Vector2(0.0f, 1.0f), Color = sColor.ToARGB(), Texture = _whiteTexture };
 
             _triangles.AddRange(tris);
         }
@@ -330,6 +335,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                         {
                             // The buffer must be unlocked before DrawPrimitives reads from it.
                             _vertexBuffer.Unlock();
+                            vertices.Dispose();
                             vertexBufferLocked = false;
                         }
                         RenderVertexBuffer();
@@ -481,26 +487,30 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
 
         /// <summary>
         /// Disposing releases only the Direct3D texture. The wrappers are then dropped from the
-        /// list and will no longer be rebuilt on reset.
+        /// list and will no longer be rebuilt on reset. The debug image stays, as lines are drawn
+        /// with it.
         /// </summary>
         public override void DestroyAllTextures()
         {
+            _textures.Remove(_debugImage);
             foreach (D3D9Texture texture in _textures)
             {
                 texture.Dispose();
             }
             _textures.Clear();
+            _textures.Add(_debugImage);
         }
 
 
         /// <summary>
-        /// The texture is disposed but stays in _textures, so a file-backed one would be reloaded
-        /// on the next device reset.
+        /// The texture is disposed and dropped from _textures, so it is not reloaded on the next
+        /// device reset.
         /// </summary>
         public override void DestroyTexture(Texture texture)
         {
             if (texture != null)
                 ((IDisposable)texture).Dispose();
+            _textures.Remove(texture as D3D9Texture);
         }
         #endregion
 

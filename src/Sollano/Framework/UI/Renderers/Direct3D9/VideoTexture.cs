@@ -63,9 +63,11 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
         /// </summary>
         private void RaiseNewVideoTextureEvent()
         {
-            if (_newVideoTextureEvent != null)
+            // Read once, so a handler removed on another thread meanwhile leaves no null to call.
+            EventHandler<NewVideoTextureEventArgs> newVideoTextureEvent = _newVideoTextureEvent;
+            if (newVideoTextureEvent != null)
             {
-                _newVideoTextureEvent(this, new NewVideoTextureEventArgs(_textures[activeTexture]));
+                newVideoTextureEvent(this, new NewVideoTextureEventArgs(_textures[activeTexture]));
             }
         }
 
@@ -106,7 +108,8 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
         #region Texture
 
         /// <summary>
-        /// Index into _textures. Update switches it between 0 and 1 on every frame.
+        /// Index into _textures of the last complete frame. Update switches it between 0 and 1 on
+        /// every frame, once the new frame is written.
         /// </summary>
         private int activeTexture = 0;
         private D3D9Texture[] _textures;
@@ -676,7 +679,9 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                 {
                     DsError.ThrowExceptionForHR(this._mc.Run());
 
-                    if (this.useThread == true)
+                    // A paused graph's watcher is still running, so a new one starts only from
+                    // Stopped.
+                    if (this.useThread == true && playbackState == PlaybackState.Stopped)
                     {
                         ManualEventWatcher();
                     }
@@ -735,18 +740,20 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
         #region Update
         internal void Update(IntPtr ip, int bufferSize)
         {
-            // The new frame goes into the texture other than the previous one.
-            activeTexture = 1 - activeTexture;
-            // Discard lets the driver hand back fresh memory, since the whole frame is rewritten.
-            DataRectangle rec = _textures[activeTexture].D3DTexture.LockRectangle(0, LockFlags.Discard);
+            // The new frame goes into the texture other than the one shown, which becomes the shown
+            // one only once the frame is written. Discard is only for dynamic textures, and these
+            // are in the managed pool.
+            int backTexture = 1 - activeTexture;
+            DataRectangle rec = _textures[backTexture].D3DTexture.LockRectangle(0, LockFlags.None);
 
             // Upside-down (RGB -> BGR)
             for (int i = 0; i < this.VideoHeight; i++)
             {
-                NativeMethods.CopyMemory(new IntPtr(rec.Data.DataPointer.ToInt32() + i * rec.Pitch), new IntPtr(ip.ToInt32() + (this.VideoHeight - i - 1) * this._videoStride), (uint)this._videoStride);
+                NativeMethods.CopyMemory(new IntPtr(rec.Data.DataPointer.ToInt64() + i * rec.Pitch), new IntPtr(ip.ToInt64() + (this.VideoHeight - i - 1) * this._videoStride), (uint)this._videoStride);
             }
 
-            _textures[activeTexture].D3DTexture.UnlockRectangle(0);
+            _textures[backTexture].D3DTexture.UnlockRectangle(0);
+            activeTexture = backTexture;
             RaiseNewVideoTextureEvent();
         }
 
@@ -761,13 +768,14 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             if (this.CurrentPosition >= this.Duration)
             {
                 this.Stop();
+                EventHandler videoCompleted = this._videoCompleted;
                 if (this.isLooping)
                 {
                     this.Play();
                 }
-                else if (this._videoCompleted != null)
+                else if (videoCompleted != null)
                 {
-                    this._videoCompleted(this, new EventArgs());
+                    videoCompleted(this, new EventArgs());
                 }
             }
         }
@@ -801,6 +809,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             EventCode evCode;
             IntPtr evParam1, evParam2;
             bool fStopWatcher = false;
+            bool completed = false;
 
             Console.WriteLine("Starting 'Event Watcher Thread'. :)");
 
@@ -821,8 +830,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                     {
                         if (evCode == DirectShowLib.EventCode.Complete)
                         {
-                            // Exceptions from Stop or the handlers are swallowed, so draining
-                            // continues.
+                            // Exceptions from Stop or Play are swallowed, so draining continues.
                             try
                             {
                                 this.Stop();
@@ -832,9 +840,9 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                                 {
                                     this.Play();
                                 }
-                                else if (this._videoCompleted != null)
+                                else
                                 {
-                                    this._videoCompleted(this, new EventArgs());
+                                    completed = true;
                                 }
                             }
                             catch (Exception) { }
@@ -847,6 +855,21 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                     {
                         DsError.ThrowExceptionForHR(hr);
                     }
+                }
+                // Raised outside the lock and after the drain, so a handler may Close, Dispose or
+                // LoadFile the next clip. Exceptions from the handlers are swallowed.
+                if (completed)
+                {
+                    completed = false;
+                    EventHandler videoCompleted = this._videoCompleted;
+                    try
+                    {
+                        if (videoCompleted != null)
+                        {
+                            videoCompleted(this, new EventArgs());
+                        }
+                    }
+                    catch (Exception) { }
                 }
             }
             Console.WriteLine("Exiting 'Event Watcher Thread'. :)");
