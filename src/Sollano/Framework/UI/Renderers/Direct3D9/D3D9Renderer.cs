@@ -5,7 +5,6 @@ using System.Drawing;
 using Sollano.Framework;
 using Sollano.Framework.UI;
 using Sollano.Framework.Core.Maths;
-using Sollano.Framework;
 using System.Runtime.InteropServices;
 using SlimDX.Direct3D9;
 using SlimDX;
@@ -69,9 +68,9 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             public Rect TextureRect;
             public ColourRect Colors;
 
-            public Quad(BaseTexture textute, Rect position, float z, Rect textureRect, ColourRect colors)
+            public Quad(BaseTexture texture, Rect position, float z, Rect textureRect, ColourRect colors)
             {
-                Texture = textute;
+                Texture = texture;
                 Position = position;
                 Z = z;
                 TextureRect = textureRect;
@@ -242,7 +241,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
                     (
                     PrimitiveType.TriangleList,
                     0,
-                    _verticesPerQuad / 3, // Number of primitives to render
+                    _verticesPerQuad / _verticesPerTriangle, // Number of primitives to render
                     vertices
                     );
                 return;
@@ -304,7 +303,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             {
                 // Draw errors, such as during device loss, are logged and not raised, so one bad
                 // batch does not stop the frame.
-                Device.DrawPrimitives(PrimitiveType.TriangleList, 0, _vbpos / 3);
+                Device.DrawPrimitives(PrimitiveType.TriangleList, 0, _vbpos / _verticesPerTriangle);
             }
             catch (Exception e)
             {
@@ -536,9 +535,7 @@ namespace Sollano.Framework.UI.Renderers.Direct3D9
             get
             {
                 var vp = Device.Viewport;
-                // Width is read from the cached viewport but Height from a second query; both
-                // reflect the same device state.
-                return new SizeF(vp.Width, Device.Viewport.Height);
+                return new SizeF(vp.Width, vp.Height);
             }
         }
 
