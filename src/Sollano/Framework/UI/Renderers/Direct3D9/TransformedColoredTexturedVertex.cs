@@ -8,9 +8,6 @@ using System.Runtime.InteropServices;
 
 namespace Sollano.Framework.UI.Renderers.Direct3D9
 {
-    using System;
-    using System.Globalization;
-
     /// <summary>
     /// Structure defining a vertex containing transformed position, color, and texture coordinates.
     /// </summary>
